@@ -4,7 +4,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Input;
 using Iris.Engine;
 using System.Windows.Controls;
-using ModEngine.Core;
+using static ModEngine.Core;
 using System.Windows.Media.Animation;
 
 namespace  Iris.UI

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Microsoft.Win32;
 using Iris.Engine;
-using ModEngine.Core;
+using static ModEngine.Core;
 using System.Windows.Media.Effects;
 using System.Threading;
 using System.Windows.Threading;

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using ModEngine;
 using Iris.Engine;
-using ModEngine.Core;
+using static ModEngine.Core;
 using FreeImageAPI;
 using System.Threading;
 using System.IO;
-using FreeImageAPI.Plugins;
 
 namespace Iris.ImageProcess
 {

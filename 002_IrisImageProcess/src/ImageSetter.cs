@@ -74,6 +74,7 @@ namespace Iris.ImageProcess
                     }
                 }
             }
+            Iris.Engine.SortCore.singleton.EndUpdateFiveStar();
         }
 
         private static void UpdateFiveStar(FileInfo file, uint percent)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ModEngine;
-using ModEngine.Core;
+using static ModEngine.Core;
 using Iris.Engine;
 
 namespace Iris.SortProcess
@@ -50,6 +50,11 @@ namespace Iris.SortProcess
 
         public void LancerDuel()
         {
+            if (Images.Count == 0)
+            {
+                SortCore.singleton.LoadDuelAucuneImage();
+                return;
+            }
             if (DuelsToDo.Count == 0)
             {
                 SortCore.singleton.LoadDuelPlusDeDuel();

@@ -308,5 +308,16 @@ namespace Iris.Engine
                 RaiseException(ex, "UpdateFiveStarFailedEvent"); 
             }
         }
+        public void EndUpdateFiveStar()
+        {
+            try 
+            {
+                EndUpdateFiveStarEvent();
+            } 
+            catch(Exception ex) 
+            { 
+                RaiseException(ex, "EndUpdateFiveStar"); 
+            }
+        }
     }
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Iris.Engine;
 
-using ModEngine.Log;
-
 namespace Iris.UnitTest
 {
     class ImageTest

@@ -1,7 +1,6 @@
 using System;
 
 using  Iris.Engine;
-using ModEngine.Log;
 
 namespace Iris.UnitTest
 {
