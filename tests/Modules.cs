@@ -52,6 +52,13 @@ namespace Iris.Tests
         }
     }
 
+    /// <summary>
+    /// Not a module: a library that holds it still loads to the end.
+    /// </summary>
+    public interface IDerivedModule : IModule
+    {
+    }
+
     [CollectionDefinition("SortCore")]
     public class SortCoreCollection : ICollectionFixture<ModulesFixture>
     {
@@ -78,7 +85,9 @@ namespace Iris.Tests
             Core.NoArgsHandler onEnd = () => ends++;
             SortCore.singleton.LoadModuleEvent += onLoad;
             SortCore.singleton.EndLoadModuleEvent += onEnd;
-            SortCore.singleton.BeginLoadModule(ModulesFixture.NewFolder());
+            string folder = ModulesFixture.NewFolder();
+            File.Copy(typeof(IDerivedModule).Assembly.Location, Path.Combine(folder, "Derived.Mod.dll"));
+            SortCore.singleton.BeginLoadModule(folder);
             SortCore.singleton.LoadModuleEvent -= onLoad;
             SortCore.singleton.EndLoadModuleEvent -= onEnd;
             Assert.Equal(0, loaded);

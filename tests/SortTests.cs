@@ -118,6 +118,10 @@ namespace Iris.Tests
             Assert.Equal(3.0, b.Score);
             Assert.Equal(74u, b.Rating);
             Assert.Equal(new[] { "0-2" }, Pairs(images, PlayAll((x, y) => SortCore.singleton.EndLoadDuelNull(x, y))));
+
+            SortCore.singleton.BlameImage(b);
+            Assert.Equal(0.0, b.Score);
+            Assert.Equal(0u, b.Rating);
         }
 
         [Fact]

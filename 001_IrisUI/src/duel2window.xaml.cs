@@ -191,14 +191,14 @@ namespace  Iris.UI
 
         void BlamerA()
         {
-            FadeOut(image2);
+            FadeOut(image1);
             SortCore.singleton.BlameImage(imageMetaA);
             SortCore.singleton.EndLoadDuel(imageMetaB, imageMetaA);
         }
 
         void BlamerB()
         {
-            FadeOut(image1);
+            FadeOut(image2);
             SortCore.singleton.BlameImage(imageMetaB);
             SortCore.singleton.EndLoadDuel(imageMetaA, imageMetaB);
         }

@@ -39,6 +39,17 @@ namespace Iris.UI
         }
 
         /// <summary>
+        /// SortCore outlives this window: the handlers are detached so that a later write does
+        /// not reach a closed window.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            SortCore.singleton.UpdateFiveStarEvent -= on_UpdateFiveStarEvent;
+            SortCore.singleton.UpdateFiveStarFailedEvent -= on_UpdateFiveStarFailedEvent;
+            SortCore.singleton.EndUpdateFiveStarEvent -= on_EndUpdateFiveStarEvent;
+        }
+
+        /// <summary>
         /// Grows the window to make room for the log. Collapsing returns to the 220 set in the
         /// XAML.
         /// </summary>

@@ -13,8 +13,10 @@ namespace Iris.ImageProcess
             FREE_IMAGE_FORMAT format = FREE_IMAGE_FORMAT.FIF_UNKNOWN;
             // FIF_UNKNOWN lets FreeImage detect the format from the file; JPEG_FAST favours speed
             // over quality.
-            Bitmap fin = FreeImage.LoadBitmap(file.FullName, FREE_IMAGE_LOAD_FLAGS.JPEG_FAST, ref format);
-            return ToWpfBitmap(fin);
+            using (Bitmap fin = FreeImage.LoadBitmap(file.FullName, FREE_IMAGE_LOAD_FLAGS.JPEG_FAST, ref format))
+            {
+                return ToWpfBitmap(fin);
+            }
         }
         /// <summary>
         /// Convert to a bitmap 

@@ -79,12 +79,14 @@ namespace Iris.ImageProcess
 
         private static void UpdateFiveStar(FileInfo file, uint percent)
         {
-            ShellObject s = ShellObject.FromParsingName(file.FullName);
-            ShellPropertyWriter wr = s.Properties.GetPropertyWriter();
-            // The rating value is written unchanged; the nullable cast matches the property's
-            // UInt32? type.
-            wr.WriteProperty(SystemProperties.System.Rating, (UInt32?)percent);
-            wr.Close();
+            using (ShellObject s = ShellObject.FromParsingName(file.FullName))
+            using (ShellPropertyWriter wr = s.Properties.GetPropertyWriter())
+            {
+                // The rating value is written unchanged; the nullable cast matches the property's
+                // UInt32? type.
+                wr.WriteProperty(SystemProperties.System.Rating, (UInt32?)percent);
+                wr.Close();
+            }
         }
 
     }

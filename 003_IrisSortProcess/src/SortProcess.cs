@@ -9,7 +9,7 @@ namespace Iris.SortProcess
 {
     /// <summary>
     /// Ranks images by pairwise duels driven by SortCore events; score and 0-99 rating are
-    /// recomputed over all images after every recorded result, blame or restore.
+    /// recomputed over all unblamed images after every recorded result, blame or restore.
     /// </summary>
     public class SortProcess : IModule
     {
@@ -179,7 +179,7 @@ namespace Iris.SortProcess
 
         private void UpdateRating(List<ImageSort> ListImagesSort)
         {
-            foreach (ImageSort a in ListImagesSort)
+            foreach (ImageSort a in ListImagesSort.Where(i => !i.IsBlamed))
             {
                 int countG = a.Gagnant.Count(d => !d.IsBlamed);
                 int countE = a.Equivalent.Count(d => !d.IsBlamed);

@@ -44,8 +44,8 @@ namespace ModEngine
         public void BeginLoadModule(string fileName)
         {
             #region Event create
-            // Subscribes on every call, so calling this twice writes each later exception to the
-            // log twice.
+            // Subscribes once, however many times this is called.
+            RaiseExceptionEvent -= new ExceptionArgHandler(onRaiseException);
             RaiseExceptionEvent += new ExceptionArgHandler(onRaiseException);
             #endregion Event create
 
@@ -64,9 +64,9 @@ namespace ModEngine
 
                     foreach (var subType in moduleInfo)
                     {
-                        // Matches by interface name only, and the type needs a public
-                        // parameterless constructor.
-                        if (subType.GetInterface("IModule") != null)
+                        // Matches by interface name only, skips interfaces and abstract classes,
+                        // and the type needs a public parameterless constructor.
+                        if (subType.GetInterface("IModule") != null && !subType.IsAbstract)
                         {
                             IModule m = (IModule)Activator.CreateInstance(subType);
                             modules.Add(m);

@@ -18,8 +18,8 @@ namespace Iris.UnitTest
         }
         static void ExceptionRaised(Exception e, String message)
         {
-            WriteLine(message);
-            WriteLine(e.Message);
+            WriteLine("{0}", message);
+            WriteLine("{0}", e.Message);
         }
 
         /// <summary>

@@ -2,13 +2,14 @@
 // over the Windows Shell property system, which these machines lack. It holds only what
 // Iris.ImageProcess.ImageSetter calls. The writer stores System.Rating through TagLibSharp in the
 // picture's own XMP metadata as MicrosoftPhoto:Rating, where Windows keeps it.
+using System;
 using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using TagLib;
 using TagLib.Xmp;
 
 namespace Microsoft.WindowsAPICodePack.Shell
 {
-    public class ShellObject
+    public class ShellObject : IDisposable
     {
         private string path;
 
@@ -22,6 +23,13 @@ namespace Microsoft.WindowsAPICodePack.Shell
         public ShellProperties Properties
         {
             get { return new ShellProperties(path); }
+        }
+
+        /// <summary>
+        /// Holds no handle here: the writer opens the file itself.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
@@ -52,9 +60,9 @@ namespace Microsoft.WindowsAPICodePack.Shell.PropertySystem
     }
 
     /// <summary>
-    /// Opens the picture file at once and writes it back on Close.
+    /// Opens the picture file at once and writes it back on Close; Dispose releases it unwritten.
     /// </summary>
-    public class ShellPropertyWriter
+    public class ShellPropertyWriter : IDisposable
     {
         private File file;
 
@@ -75,6 +83,11 @@ namespace Microsoft.WindowsAPICodePack.Shell.PropertySystem
         public void Close()
         {
             file.Save();
+            file.Dispose();
+        }
+
+        public void Dispose()
+        {
             file.Dispose();
         }
     }
