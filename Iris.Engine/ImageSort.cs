@@ -11,7 +11,7 @@ namespace Iris.Engine
     public class ImageSort
     {
         public ImageSource presentation { get; set; }
-        public ImageSource thumbail { get; set; }
+        public ImageSource thumbnail { get; set; }
         public FileInfo DataSource { get; set; }
         public List<ImageSort> Gagnant = new List<ImageSort>();
         public List<ImageSort> Perdant = new List<ImageSort>();

@@ -15,9 +15,9 @@ namespace Iris.Engine
         public delegate void FileInfoArgHandler(FileInfo arg1);
         public delegate void ImageSortArg2Handler(ImageSort gagnant, ImageSort perdant);
         public delegate void ImageSortArgHandler(ImageSort arg1);
-        public delegate void ImageSortProgressionArgsHandler(ImageSort arg1, int a, int b);
+        public delegate void ImageSortProgressionArgsHandler(ImageSort arg1, int index, int total);
         public delegate void ListOfImageSortArgHandler(List<ImageSort> list);
-        public delegate void StringProgressionArgsHandler(string s, int a, int b);
+        public delegate void StringProgressionArgsHandler(string message, int index, int total);
 
         /// <summary>
         /// Every event starts with an empty handler, so raising it with no subscribers never hits a
@@ -59,7 +59,7 @@ namespace Iris.Engine
         public event ListOfImageSortArgHandler BeginUpdateFiveStarEvent
             = (images) => { };
         public event StringProgressionArgsHandler UpdateFiveStarEvent
-            = (s, a, b) => { };
+            = (message, index, total) => { };
         public event StringArgHandler UpdateFiveStarFailedEvent
             = (s) => { };
         public event NoArgsHandler EndUpdateFiveStarEvent

@@ -13,9 +13,9 @@ namespace Iris.ImageProcess
             FREE_IMAGE_FORMAT format = FREE_IMAGE_FORMAT.FIF_UNKNOWN;
             // FIF_UNKNOWN lets FreeImage detect the format from the file; JPEG_FAST favours speed
             // over quality.
-            using (Bitmap fin = FreeImage.LoadBitmap(file.FullName, FREE_IMAGE_LOAD_FLAGS.JPEG_FAST, ref format))
+            using (Bitmap bitmap = FreeImage.LoadBitmap(file.FullName, FREE_IMAGE_LOAD_FLAGS.JPEG_FAST, ref format))
             {
-                return ToWpfBitmap(fin);
+                return ToWpfBitmap(bitmap);
             }
         }
         /// <summary>

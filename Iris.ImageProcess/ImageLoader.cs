@@ -119,7 +119,7 @@ namespace Iris.ImageProcess
             try
             {
                 image.InitProperties();
-                image.thumbail = image.presentation = FreeImageHelper.ReadImage(image.DataSource);
+                image.thumbnail = image.presentation = FreeImageHelper.ReadImage(image.DataSource);
                 Iris.Engine.SortCore.singleton.LoadDataSource(image);
             }
             catch (System.Exception e)
@@ -130,7 +130,7 @@ namespace Iris.ImageProcess
             }
         }
 
-        private static bool inTest(string val, String[] arr)
+        private static bool inArray(string val, String[] arr)
         {
             foreach (String s in arr)
             {
@@ -140,14 +140,14 @@ namespace Iris.ImageProcess
             return false;
         }
 
-        private static List<FileInfo> GetFiles(DirectoryInfo folder, params string[] extentions)
+        private static List<FileInfo> GetFiles(DirectoryInfo folder, params string[] extensions)
         {
             List<FileInfo> fileInfos = new List<FileInfo>();
             foreach (FileInfo file in folder.GetFiles())
             {
                 // Extension includes the dot and is lowercased, so ".JPG" matches ".jpg". Only
                 // exact entries match, and only the folder's top level is scanned.
-                if (inTest(file.Extension.ToLower(), extentions))
+                if (inArray(file.Extension.ToLower(), extensions))
                     fileInfos.Add(file);
             }
             return fileInfos;

@@ -77,14 +77,14 @@ namespace Iris.ImageProcess
             Iris.Engine.SortCore.singleton.EndUpdateFiveStar();
         }
 
-        private static void UpdateFiveStar(FileInfo file, uint percent)
+        private static void UpdateFiveStar(FileInfo file, uint rating)
         {
             using (ShellObject s = ShellObject.FromParsingName(file.FullName))
             using (ShellPropertyWriter wr = s.Properties.GetPropertyWriter())
             {
                 // The rating value is written unchanged; the nullable cast matches the property's
                 // UInt32? type.
-                wr.WriteProperty(SystemProperties.System.Rating, (UInt32?)percent);
+                wr.WriteProperty(SystemProperties.System.Rating, (UInt32?)rating);
                 wr.Close();
             }
         }

@@ -20,9 +20,9 @@ namespace Iris.UI
         /// </summary>
         public static JobWindow Create(List<ImageSort> images)
         {
-            var bw = new JobWindow();
-            bw.images = images;
-            return bw;
+            var window = new JobWindow();
+            window.images = images;
+            return window;
         }
 
         public JobWindow()
@@ -86,14 +86,14 @@ namespace Iris.UI
         /// Each update goes through the Dispatcher, so the controls are touched on the UI thread
         /// whichever thread raises the event.
         /// </summary>
-        void on_UpdateFiveStarEvent(string message, int index, int Total)
+        void on_UpdateFiveStarEvent(string message, int index, int total)
         {
             progressBar.Dispatcher.Invoke((Action)(() =>
             {
                 // Multiplying before the integer division keeps a percentage. For example, index 3
-                // of Total 8 gives 37, while dividing first gives 0. A Total of 0 throws
+                // of total 8 gives 37, while dividing first gives 0. A total of 0 throws
                 // DivideByZeroException.
-                progressBar.Value=(index*100/Total);
+                progressBar.Value=(index*100/total);
             }), System.Windows.Threading.DispatcherPriority.Render);
 
             textBlock.Dispatcher.Invoke((Action)(() =>

@@ -7,7 +7,7 @@ namespace Iris.UnitTest
     class ImageTest
     {
         public String Nom;
-        public int ScoreExcepted;
+        public int ScoreExpected;
         public bool IsLoaded;
     }
 
@@ -28,10 +28,10 @@ namespace Iris.UnitTest
         /// played as a draw.
         /// </summary>
         List<ImageTest> ImagesTest = new List<ImageTest> {
-                new ImageTest() { Nom="bleu.png", ScoreExcepted=3},
-                new ImageTest() { Nom="rouge.png", ScoreExcepted=3},
-                new ImageTest() { Nom="vert.png", ScoreExcepted=3},
-                new ImageTest() { Nom="jaune.png", ScoreExcepted=3}
+                new ImageTest() { Nom="bleu.png", ScoreExpected=3},
+                new ImageTest() { Nom="rouge.png", ScoreExpected=3},
+                new ImageTest() { Nom="vert.png", ScoreExpected=3},
+                new ImageTest() { Nom="jaune.png", ScoreExpected=3}
             
         };
 
@@ -108,7 +108,7 @@ namespace Iris.UnitTest
             data.ForEach(a =>
                 {
                     ImageTest itest=GetImageTest(a.DataSource.Name);
-                    UnitTest.Assert(itest.ScoreExcepted==a.Score,"{2} Score atendu {0} trouvé {1}",itest.ScoreExcepted,a.Score,itest.Nom);
+                    UnitTest.Assert(itest.ScoreExpected==a.Score,"{2} Score atendu {0} trouvé {1}",itest.ScoreExpected,a.Score,itest.Nom);
                 });
         }
     }

@@ -59,10 +59,10 @@ namespace ModEngine
                 // propagates before EndLoadModuleEvent is raised.
                 foreach (var file in dirModules.GetFiles("*.Mod.dll"))
                 {
-                    Assembly tmpModuleAssembly = Assembly.LoadFile(file.FullName);
-                    Type[] moduleInfo = tmpModuleAssembly.GetTypes();
+                    Assembly moduleAssembly = Assembly.LoadFile(file.FullName);
+                    Type[] moduleTypes = moduleAssembly.GetTypes();
 
-                    foreach (var subType in moduleInfo)
+                    foreach (var subType in moduleTypes)
                     {
                         // Matches by interface name only, skips interfaces and abstract classes,
                         // and the type needs a public parameterless constructor.
