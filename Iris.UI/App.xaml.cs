@@ -39,7 +39,7 @@ namespace Iris.UI
         /// </summary>
         void on_EndLoadDataSourceEvent()
         {
-            Dispatcher.Invoke((Action)OpenDuel);
+            Dispatcher.Invoke(OpenDuel);
         }
 
         void OpenDuel()

@@ -65,21 +65,21 @@ namespace Iris.UI
 
         void on_EndUpdateFiveStarEvent()
         {
-            textBlock.Dispatcher.Invoke((Action)(() =>
+            textBlock.Dispatcher.Invoke(() =>
             {
                 textBlock.Text += "Processus terminée.";
                 new NotificationWindow("Tri terminé : Sauvez les notes.").Show();
                 System.Threading.Thread.Sleep(2000);
                 this.Close();
                 
-            }), System.Windows.Threading.DispatcherPriority.Render);
+            }, System.Windows.Threading.DispatcherPriority.Render);
         }
         void on_UpdateFiveStarFailedEvent(string message)
         {
-            Dispatcher.Invoke((Action)(() =>
+            Dispatcher.Invoke(() =>
             {
                 textBlock.Text += string.Format("erreur : {0}\r\n", message);
-            }), System.Windows.Threading.DispatcherPriority.Render);
+            }, System.Windows.Threading.DispatcherPriority.Render);
         }
 
         /// <summary>
@@ -88,18 +88,18 @@ namespace Iris.UI
         /// </summary>
         void on_UpdateFiveStarEvent(string message, int index, int total)
         {
-            progressBar.Dispatcher.Invoke((Action)(() =>
+            progressBar.Dispatcher.Invoke(() =>
             {
                 // Multiplying before the integer division keeps a percentage. For example, index 3
                 // of total 8 gives 37, while dividing first gives 0. A total of 0 throws
                 // DivideByZeroException.
                 progressBar.Value=(index*100/total);
-            }), System.Windows.Threading.DispatcherPriority.Render);
+            }, System.Windows.Threading.DispatcherPriority.Render);
 
-            textBlock.Dispatcher.Invoke((Action)(() =>
+            textBlock.Dispatcher.Invoke(() =>
             {
                 textBlock.Text += string.Format("message : {0}\r\n", message);
-            }), System.Windows.Threading.DispatcherPriority.Render);
+            }, System.Windows.Threading.DispatcherPriority.Render);
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Iris.UnitTest
 {
     using System;

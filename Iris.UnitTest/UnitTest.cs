@@ -28,10 +28,10 @@ namespace Iris.UnitTest
         public static void Start()
         {
             WriteLine("Chargement des modules");
-            ((ModEngine.Core)SortCore.singleton).RaiseExceptionEvent += new ModEngine.Core.ExceptionArgHandler(ExceptionRaised);
-            ((ModEngine.Core)SortCore.singleton).LoadModuleEvent += new ModEngine.Core.moduleArgsHandler(ModuleLoaded);
-            ((ModEngine.Core)SortCore.singleton).EndLoadModuleEvent += new ModEngine.Core.NoArgsHandler(ModuleLoaded);
-            ((ModEngine.Core)SortCore.singleton).BeginLoadModule(@".\");
+            SortCore.singleton.RaiseExceptionEvent += new ModEngine.Core.ExceptionArgHandler(ExceptionRaised);
+            SortCore.singleton.LoadModuleEvent += new ModEngine.Core.moduleArgsHandler(ModuleLoaded);
+            SortCore.singleton.EndLoadModuleEvent += new ModEngine.Core.NoArgsHandler(ModuleLoaded);
+            SortCore.singleton.BeginLoadModule(@".\");
         }
 
         static void ModuleLoaded(ModEngine.IModule module)
